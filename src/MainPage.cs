@@ -6,7 +6,6 @@ using System.ComponentModel;
 
 namespace telnofen
 {
-	[XamlFilePath("MainPage.xaml")]
 	public partial class MainPage : ContentPage, INotifyPropertyChanged
 	{
 		public MainPage()
