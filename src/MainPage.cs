@@ -11,22 +11,25 @@ namespace telnofen
 		public MainPage()
 		{
 			InitializeComponent();
-			// Fire-and-forget: the loop never ends, so the page keeps animating while it exists.
+			// Fire-and-forget: the loop runs until Log In replaces the page, so the page can then be freed.
 			// Animate is called off the UI thread here.
 			Task.Run(() => AnimateBackground());
 			BindingContext = this;
 		}
 
+		bool animating = true;
+
 		public string CopyrightText => $"Copyright © {DateTime.Now.Year} MiroRel\nAll Rights Reserved";
 
 		void WebViewClick(object sender, EventArgs e)
 		{
+			animating = false;
 			Application.Current.MainPage = new WebViewPage();
 		}
 
 		private async void AnimateBackground()
 		{
-			while (true)
+			while (animating)
 			{
 				// AnchorY swings 0 to 1 over 5000 ms at 16 ms per frame; with Scale 4 this shifts
 				// the enlarged gradient vertically.

@@ -109,15 +109,16 @@ namespace telnofen {
 		// Show loading wheel as webview is navigating
 		void OnNavigating (object sender, WebNavigatingEventArgs e)
 		{
+			// OnNavigated took the wheel out of the layout; put it back on top for this navigation.
+			if (activityIndicator.Parent == null)
+				layout.Children.Add (activityIndicator);
 			activityIndicator.IsRunning = true;
 		}
 		
 		// Remove loading wheel when navigation is completed
 		void OnNavigated (object sender, WebNavigatedEventArgs e)
 		{
-			// Removing the indicator from the layout, rather than stopping it, means it shows only
-			// until the first page loads, since later OnNavigating calls set IsRunning on a view
-			// no longer displayed.
+			// OnNavigating adds the indicator back for the next navigation.
 			layout.Children.Remove (activityIndicator);
 		}
 	}
