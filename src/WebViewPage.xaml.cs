@@ -1,11 +1,7 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml.Diagnostics;
 using System.Collections.Generic;
 
 namespace telnofen {
-	[XamlFilePathAttribute ("WebViewPage.xaml")]
 	public class WebViewPage : ContentPage {
 		AbsoluteLayout layout;
 		ActivityIndicator activityIndicator;
